@@ -29,10 +29,11 @@ namespace LoginCustomAction
             base.Install(stateSaver);
             string username = Context.Parameters["username"];
             string password = Context.Parameters["password"];
+            string apiUrl = Context.Parameters["apiurl"] ?? "https://freedns.afraid.org/api/";
             string shaText = CalculateSHA1(username + "|" + password);
             WebClient client = new WebClient();
             UTF8Encoding utf8 = new UTF8Encoding();
-            string xmlResult = utf8.GetString(client.DownloadData("https://freedns.afraid.org/api/?action=getdyndns&sha=" + shaText + "&style=xml"));
+            string xmlResult = utf8.GetString(client.DownloadData(apiUrl + "?action=getdyndns&sha=" + shaText + "&style=xml"));
             if (xmlResult.Trim().Contains("ERROR: Could not authenticate"))
             {
                 throw new InstallException("ERROR: Could not authenticate into FreeDNS");
