@@ -31,9 +31,12 @@ namespace LoginCustomAction
             string password = Context.Parameters["password"];
             string apiUrl = Context.Parameters["apiurl"] ?? "https://freedns.afraid.org/api/";
             string shaText = CalculateSHA1(username + "|" + password);
-            WebClient client = new WebClient();
             UTF8Encoding utf8 = new UTF8Encoding();
-            string xmlResult = utf8.GetString(client.DownloadData(apiUrl + "?action=getdyndns&sha=" + shaText + "&style=xml"));
+            string xmlResult;
+            using (WebClient client = new WebClient())
+            {
+                xmlResult = utf8.GetString(client.DownloadData(apiUrl + "?action=getdyndns&sha=" + shaText + "&style=xml"));
+            }
             if (xmlResult.Trim().Contains("ERROR: Could not authenticate"))
             {
                 throw new InstallException("ERROR: Could not authenticate into FreeDNS");
@@ -46,6 +49,7 @@ namespace LoginCustomAction
                 string path = Context.Parameters["path"];
                 string appPath = Path.Combine(path, "FreeDNSUpdateService.exe");
                 Configuration configFile = ConfigurationManager.OpenExeConfiguration(appPath);
+                configFile.AppSettings.Settings.Clear();
                 configFile.AppSettings.Settings.Add("FreeDNSUserName", username);
                 configFile.AppSettings.Settings.Add("FreeDNSPassword", password);
                 configFile.AppSettings.Settings.Add("MonitorizationInterval", "10");

@@ -22,6 +22,7 @@ namespace LoginCustomAction.Tests
         public void InstallWritesTheHostsAndCredentials()
         {
             Install("Secret");
+            Install("Secret");
             KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(path + "/FreeDNSUpdateService.exe").AppSettings.Settings;
             Assert.Equal("a.mooo.com;b.mooo.com", settings["Domains"].Value);
             Assert.Equal("bob", settings["FreeDNSUserName"].Value);
